@@ -1,0 +1,10 @@
+namespace StandalonePOS
+{
+    /// <summary>
+    /// Implemented by entities that can sync. The result reports success.
+    /// </summary>
+    public interface ISync
+    {
+        bool Sync();
+    }
+}
