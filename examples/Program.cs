@@ -1,0 +1,36 @@
+using System;
+using StandalonePOS;
+
+namespace Examples
+{
+    /// <summary>One short case per part, chosen by the first argument.</summary>
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "pos":
+                    return Pos(int.Parse(args[1]), bool.Parse(args[2]));
+                default:
+                    Console.Error.WriteLine("usage: Examples.exe pos <posTabID> <closedTable: true|false>");
+                    return 2;
+            }
+        }
+
+        // 004: the point-of-sale users and the lines of one table tab.
+        private static int Pos(int pPosTabID, bool pClosedTable)
+        {
+            Console.WriteLine("Users:");
+            foreach (User user in Users.LoadAll())
+                Console.WriteLine("  {0} {1} {2}{3}", user.UserID, user.Firstname, user.Lastname, user.IsSuperUser ? " (super user)" : "");
+
+            Console.WriteLine("Tab {0} ({1}):", pPosTabID, pClosedTable ? "closed" : "open");
+            Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10} {4,10}", "ID", "Description", "Qty", "Price", "Total");
+            foreach (Transactions.Transaction line in Transactions.GetTransactions(pPosTabID, pClosedTable))
+                Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10:0.00} {4,10:0.00}", line.TransactionID, line.Description, line.Quantity, line.UnitPrice, line.Total);
+            return 0;
+        }
+    }
+}
