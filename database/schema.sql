@@ -71,3 +71,82 @@ CREATE TABLE SdTransactions (
     IsTransferred BIT NOT NULL DEFAULT 0,
     Cancel_TransactionID INT
 );
+
+CREATE TABLE SdlStorageAreas (
+    StorageAreaID INT NOT NULL PRIMARY KEY,
+    Name NVARCHAR(100)
+);
+
+-- What each storage area holds now.
+CREATE TABLE SdGoodsOnHand (
+    ProductID INT NOT NULL,
+    StorageAreaID INT NOT NULL,
+    Quantity DECIMAL(18,2) NOT NULL
+);
+
+CREATE TABLE SdStockReceived (
+    ProductID INT NOT NULL,
+    StorageAreaID INT NOT NULL,
+    SupplierID INT,
+    Quantity DECIMAL(18,2) NOT NULL,
+    CostPrice DECIMAL(18,2),
+    DateReceived DATETIME NOT NULL
+);
+
+CREATE TABLE SdStockSales (
+    ProductID INT NOT NULL,
+    StorageAreaID INT NOT NULL,
+    Units DECIMAL(18,2) NOT NULL,
+    CostPrice DECIMAL(18,2),
+    SalesPrice DECIMAL(18,2),
+    DateCreated DATETIME NOT NULL
+);
+
+-- Stock moved from one storage area to another.
+CREATE TABLE SdStockTransfers (
+    ProductID INT NOT NULL,
+    FromStorageAreaID INT NOT NULL,
+    ToStorageAreaID INT NOT NULL,
+    Quantity DECIMAL(18,2) NOT NULL,
+    CostPrice DECIMAL(18,2),
+    DateTransferred DATETIME NOT NULL
+);
+
+CREATE TABLE SdStockTakeSchedules (
+    ScheduleID INT NOT NULL PRIMARY KEY,
+    DateStockUpdated DATETIME
+);
+
+-- Counted less expected, per product and storage area of a stock take.
+CREATE TABLE SdStockTakeVariances (
+    ScheduleID INT NOT NULL,
+    ProductID INT NOT NULL,
+    StorageAreaID INT NOT NULL,
+    Variance DECIMAL(18,2) NOT NULL,
+    CostPrice DECIMAL(18,2),
+    Reason NVARCHAR(200),
+    DateCreated DATETIME NOT NULL
+);
+
+CREATE TABLE SdStockIssues (
+    ProductID INT NOT NULL,
+    StorageAreaID INT NOT NULL,
+    Quantity DECIMAL(18,2) NOT NULL,
+    CostPrice DECIMAL(18,2),
+    Reason NVARCHAR(200),
+    DateIssued DATETIME NOT NULL
+);
+
+CREATE TABLE SdStockLosses (
+    ProductID INT NOT NULL,
+    StorageAreaID INT NOT NULL,
+    Quantity DECIMAL(18,2) NOT NULL,
+    CostPrice DECIMAL(18,2),
+    Reason NVARCHAR(200),
+    DateCreated DATETIME NOT NULL
+);
+
+CREATE TABLE SdStockCloses (
+    StockCloseID INT NOT NULL PRIMARY KEY,
+    DateClosed DATETIME NOT NULL
+);

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using SdlReports.POS_And_Stock;
 using StandalonePOS;
 
 namespace Examples
@@ -13,8 +15,11 @@ namespace Examples
             {
                 case "pos":
                     return Pos(int.Parse(args[1]), bool.Parse(args[2]));
+                case "stock":
+                    return Stock(int.Parse(args[1]), int.Parse(args[2]), int.Parse(args[3]), int.Parse(args[4]), args[5]);
                 default:
                     Console.Error.WriteLine("usage: Examples.exe pos <posTabID> <closedTable: true|false>");
+                    Console.Error.WriteLine("       Examples.exe stock <stockCloseID> <stockScheduleID> <productID> <storageAreaID> <out.xlsx>");
                     return 2;
             }
         }
@@ -30,6 +35,23 @@ namespace Examples
             Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10} {4,10}", "ID", "Description", "Qty", "Price", "Total");
             foreach (Transactions.Transaction line in Transactions.GetTransactions(pPosTabID, pClosedTable))
                 Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10:0.00} {4,10:0.00}", line.TransactionID, line.Description, line.Quantity, line.UnitPrice, line.Total);
+            return 0;
+        }
+
+        // 001: the product movement workbook, saved to a file and printed as a report.
+        private static int Stock(int pStockCloseID, int pStockScheduleID, int pProductID, int pStorageAreaID, string pPath)
+        {
+            ProductMovementAnalysis analysis = new ProductMovementAnalysis();
+            analysis.GenerateExcel(pStockCloseID, pStockScheduleID, pProductID, pStorageAreaID);
+            File.WriteAllBytes(pPath, analysis.GetBytes());
+
+            Report report = analysis.ToReport();
+            Console.WriteLine(report.Title);
+            foreach (string line in report.Description)
+                Console.WriteLine(line);
+            foreach (var row in report.Rows)
+                Console.WriteLine(string.Join(" | ", row).TrimEnd(' ', '|'));
+            Console.WriteLine("Saved to " + pPath);
             return 0;
         }
     }

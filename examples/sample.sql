@@ -23,3 +23,22 @@ INSERT INTO SdTransactions (TransactionID, PosTabID, ReservationID, Comments, Qu
     VALUES (4, 1, 1, 'Room charge', 1, 100.00, 100.00, '2024-03-05 12:10:00');
 INSERT INTO SdTransactions (TransactionID, PosTabID, AccountID, Comments, Quantity, UnitPrice, Amount, DateCreated)
     VALUES (5, 1, 1, 'Account charge', 1, 70.00, 70.00, '2024-03-05 12:15:00');
+
+-- 001: product 10 in the Bar (storage area 2) since stock take 1 or stock close 1.
+INSERT INTO SdlProducts (ProductID, Name, SellingOptions) VALUES (10, 'Cola 330ml', 0);
+INSERT INTO SdAccounts VALUES (2, 'Beverage Supplies');
+INSERT INTO SdlStorageAreas VALUES (1, 'Main Store');
+INSERT INTO SdlStorageAreas VALUES (2, 'Bar');
+INSERT INTO SdlStorageAreas VALUES (3, 'Kitchen');
+INSERT INTO SdStockTakeSchedules VALUES (1, '2024-03-01 08:00:00');
+INSERT INTO SdStockTakeSchedules VALUES (2, NULL);
+INSERT INTO SdStockCloses VALUES (1, '2024-02-01 00:00:00');
+INSERT INTO SdGoodsOnHand VALUES (10, 2, 40);
+INSERT INTO SdStockReceived VALUES (10, 2, 2, 30, 6.50, '2024-03-02 09:00:00');
+INSERT INTO SdStockSales VALUES (10, 2, 12, 6.50, 15.00, '2024-03-03 20:00:00');
+INSERT INTO SdStockTransfers VALUES (10, 1, 2, 10, 6.50, '2024-03-04 10:00:00');
+INSERT INTO SdStockTransfers VALUES (10, 2, 3, 3, 6.50, '2024-03-04 11:00:00');
+INSERT INTO SdStockTakeVariances VALUES (1, 10, 2, -5, 6.50, 'Broken crate', '2024-03-05 08:00:00');
+INSERT INTO SdStockIssues VALUES (10, 2, 1, 6.50, 'Staff function', '2024-03-06 12:00:00');
+INSERT INTO SdStockLosses VALUES (10, 2, 2, 6.50, 'Expired', '2024-03-07 12:00:00');
+INSERT INTO SdStockReceived VALUES (10, 2, 2, 24, 6.20, '2024-02-10 09:00:00');

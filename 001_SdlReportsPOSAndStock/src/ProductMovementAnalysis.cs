@@ -570,9 +570,9 @@ namespace SdlReports.POS_And_Stock
 
             totalStockOut += pMovement.Sales.Sum(x => x.Units);
             totalStockOut += pMovement.Transfers.Where(x => x.ToStorageAreaID > 0).Sum(x => x.Quantitiy);
-            // Negative variances are summed as negative numbers, so adding them here lowers stock
-            // out rather than raising it. Example: variances of -3 and -2 reduce stock out by 5.
-            totalStockOut += pMovement.Variances.Where(x => x.Variance < 0).Sum(x => x.Variance);
+            // Negative variances are summed as negative numbers, so subtracting them raises stock
+            // out. Example: variances of -3 and -2 add 5 to stock out.
+            totalStockOut -= pMovement.Variances.Where(x => x.Variance < 0).Sum(x => x.Variance);
             totalStockOut += pMovement.Issues.Sum(x => x.Quantitiy);
             totalStockOut += pMovement.Losses.Sum(x => x.Quantitiy);
 
