@@ -36,7 +36,7 @@ namespace SdlUtils
         }
 
         /// <summary>The text of the first column of the first row, or "" when there is none.</summary>
-        internal static string ReadName(string pSql, int pID)
+        public static string ReadName(string pSql, int pID)
         {
             return DatabaseHandler.Read(pSql, r => DatabaseHandler.SQLGetString(r.GetValue(0)), "@ID", pID).FirstOrDefault() ?? "";
         }

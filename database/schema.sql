@@ -27,16 +27,36 @@ CREATE TABLE SdlProductTypes (
     PlateControl BIT NOT NULL DEFAULT 0
 );
 
+CREATE TABLE SdlMealCategories (
+    MealCategoryID INT NOT NULL PRIMARY KEY,
+    Description NVARCHAR(100)
+);
+
 CREATE TABLE SdlProducts (
     ProductID INT NOT NULL PRIMARY KEY,
     Name NVARCHAR(100),
-    SellingOptions INT
+    Description NVARCHAR(200),
+    SellingOptions INT,
+    MealCategoryID INT
 );
 
+CREATE TABLE SdlRateNames (
+    RateNameID INT NOT NULL PRIMARY KEY,
+    Name NVARCHAR(100)
+);
+
+-- ProductID is the room; Child1 to Child3 count the venue's three child age groups.
 CREATE TABLE SdReservations (
     ReservationID INT NOT NULL PRIMARY KEY,
     ProductID INT,
-    ContactID INT
+    ContactID INT,
+    RateNameID INT,
+    DateArrival DATETIME,
+    DateDepart DATETIME,
+    Adults INT,
+    Child1 INT,
+    Child2 INT,
+    Child3 INT
 );
 
 CREATE TABLE SdPosTabs (
@@ -61,6 +81,11 @@ CREATE TABLE SdTransactions (
     UnitPrice DECIMAL(18,2),
     Amount DECIMAL(18,2),
     DateCreated DATETIME,
+    DateEffective DATETIME,
+    Adults INT,
+    Child1 INT,
+    Child2 INT,
+    Child3 INT,
     IsPOSPrinted BIT NOT NULL DEFAULT 0,
     LevyID INT,
     HasBeenPlated BIT NOT NULL DEFAULT 0,

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using SdlReports.POS_And_Stock;
 using StandalonePOS;
+using SuReports;
 
 namespace Examples
 {
@@ -17,8 +19,11 @@ namespace Examples
                     return Pos(int.Parse(args[1]), bool.Parse(args[2]));
                 case "stock":
                     return Stock(int.Parse(args[1]), int.Parse(args[2]), int.Parse(args[3]), int.Parse(args[4]), args[5]);
+                case "meals":
+                    return Meals();
                 default:
                     Console.Error.WriteLine("usage: Examples.exe pos <posTabID> <closedTable: true|false>");
+                    Console.Error.WriteLine("       Examples.exe meals");
                     Console.Error.WriteLine("       Examples.exe stock <stockCloseID> <stockScheduleID> <productID> <storageAreaID> <out.xlsx>");
                     return 2;
             }
@@ -35,6 +40,16 @@ namespace Examples
             Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10} {4,10}", "ID", "Description", "Qty", "Price", "Total");
             foreach (Transactions.Transaction line in Transactions.GetTransactions(pPosTabID, pClosedTable))
                 Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10:0.00} {4,10:0.00}", line.TransactionID, line.Description, line.Quantity, line.UnitPrice, line.Total);
+            return 0;
+        }
+
+        // 002: the meal-plan report form; the calling application names the venue's age groups.
+        private static int Meals()
+        {
+            SdlBase.SdlCache.ActiveVenueChild1Text = "Children 6-12";
+            SdlBase.SdlCache.ActiveVenueChild2Text = "Children 3-5";
+            SdlBase.SdlCache.ActiveVenueChild3Text = "Infants";
+            Application.Run(new SolberexReservations());
             return 0;
         }
 

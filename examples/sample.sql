@@ -10,7 +10,9 @@ INSERT INTO SdAccounts VALUES (1, 'City Tours');
 INSERT INTO SdlProductTypes VALUES (1, 1);
 INSERT INTO SdlProducts (ProductID, Name, SellingOptions) VALUES (1, 'Room 101', 0);
 INSERT INTO SdlProducts (ProductID, Name, SellingOptions) VALUES (2, 'Burger', 0);
-INSERT INTO SdReservations (ReservationID, ProductID, ContactID) VALUES (1, 1, 1);
+INSERT INTO SdlRateNames VALUES (1, 'Bed and breakfast');
+INSERT INTO SdReservations (ReservationID, ProductID, ContactID, RateNameID, DateArrival, DateDepart, Adults, Child1, Child2, Child3)
+    VALUES (1, 1, 1, 1, datetime('now', 'start of day', '-1 day', '+14 hours'), datetime('now', 'start of day', '+2 days', '+10 hours'), 2, 1, 0, 0);
 
 INSERT INTO SdPosTabs VALUES (1, 'Table 4', NULL, NULL, NULL);
 INSERT INTO SdTransactions (TransactionID, PosTabID, ProductID, CategoryID, Comments, POSComment, Quantity, UnitPrice, Amount, DateCreated)
@@ -42,3 +44,15 @@ INSERT INTO SdStockTakeVariances VALUES (1, 10, 2, -5, 6.50, 'Broken crate', '20
 INSERT INTO SdStockIssues VALUES (10, 2, 1, 6.50, 'Staff function', '2024-03-06 12:00:00');
 INSERT INTO SdStockLosses VALUES (10, 2, 2, 6.50, 'Expired', '2024-03-07 12:00:00');
 INSERT INTO SdStockReceived VALUES (10, 2, 2, 24, 6.20, '2024-02-10 09:00:00');
+
+-- 002: meals posted to reservation 1 today and tomorrow, in two meal categories.
+INSERT INTO SdlMealCategories VALUES (1, 'Breakfast');
+INSERT INTO SdlMealCategories VALUES (2, 'Dinner');
+INSERT INTO SdlProducts (ProductID, Name, Description, MealCategoryID) VALUES (20, 'Breakfast', 'Full breakfast', 1);
+INSERT INTO SdlProducts (ProductID, Name, Description, MealCategoryID) VALUES (21, 'Dinner', 'Set dinner', 2);
+INSERT INTO SdTransactions (TransactionID, ReservationID, ProductID, Quantity, Amount, DateEffective, Adults, Child1, Child2, Child3)
+    VALUES (20, 1, 20, 2, 300.00, datetime('now', 'start of day'), 2, 0, 0, 0);
+INSERT INTO SdTransactions (TransactionID, ReservationID, ProductID, Quantity, Amount, DateEffective, Adults, Child1, Child2, Child3)
+    VALUES (21, 1, 20, 1, 80.00, datetime('now', 'start of day'), 0, 1, 0, 0);
+INSERT INTO SdTransactions (TransactionID, ReservationID, ProductID, Quantity, Amount, DateEffective, Adults, Child1, Child2, Child3)
+    VALUES (22, 1, 21, 3, 450.00, datetime('now', 'start of day', '+1 day'), 2, 1, 0, 0);
