@@ -10,6 +10,10 @@ namespace SdlBase
     /// </summary>
     public static class SdlCache
     {
+        public static int ActiveVenueID { get; set; }
+        public static SdlUser ActiveUser { get; set; }
+        public static SdlInterfaces Interfaces { get; set; } = new SdlInterfaces();
+
         /// <summary>The venue's names for its three child age groups.</summary>
         public static string ActiveVenueChild1Text { get; set; }
         public static string ActiveVenueChild2Text { get; set; }
@@ -18,6 +22,11 @@ namespace SdlBase
         public static string GetMealDescription(int pMealCategoryID)
         {
             return SdlUtils.SdlCache.ReadName("SELECT Description FROM SdlMealCategories WHERE MealCategoryID=@ID", pMealCategoryID);
+        }
+
+        public static string GetProductName(int pProductID)
+        {
+            return SdlUtils.SdhProducts.GetProductName(pProductID);
         }
 
         public static string GetProductDescription(int pProductID)

@@ -56,7 +56,10 @@ CREATE TABLE SdReservations (
     Adults INT,
     Child1 INT,
     Child2 INT,
-    Child3 INT
+    Child3 INT,
+    ETA NVARCHAR(5),
+    ETD NVARCHAR(5),
+    KeyCardCreated BIT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE SdPosTabs (

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using BelsaTro;
 using SdlReports.POS_And_Stock;
 using StandalonePOS;
 using SuReports;
@@ -19,11 +20,14 @@ namespace Examples
                     return Pos(int.Parse(args[1]), bool.Parse(args[2]));
                 case "stock":
                     return Stock(int.Parse(args[1]), int.Parse(args[2]), int.Parse(args[3]), int.Parse(args[4]), args[5]);
+                case "keycard":
+                    return KeyCard(int.Parse(args[1]), args[2], int.Parse(args[3]));
                 case "meals":
                     return Meals();
                 default:
                     Console.Error.WriteLine("usage: Examples.exe pos <posTabID> <closedTable: true|false>");
                     Console.Error.WriteLine("       Examples.exe meals");
+                    Console.Error.WriteLine("       Examples.exe keycard <reservationID> <encoderHost> <encoderPort>");
                     Console.Error.WriteLine("       Examples.exe stock <stockCloseID> <stockScheduleID> <productID> <storageAreaID> <out.xlsx>");
                     return 2;
             }
@@ -40,6 +44,18 @@ namespace Examples
             Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10} {4,10}", "ID", "Description", "Qty", "Price", "Total");
             foreach (Transactions.Transaction line in Transactions.GetTransactions(pPosTabID, pClosedTable))
                 Console.WriteLine("  {0,6} {1,-40} {2,4} {3,10:0.00} {4,10:0.00}", line.TransactionID, line.Description, line.Quantity, line.UnitPrice, line.Total);
+            return 0;
+        }
+
+        // 003: a guest key card for the booking; the calling application names the encoder and
+        // the operator. Messages are shown as dialogs.
+        private static int KeyCard(int pReservationID, string pHost, int pPort)
+        {
+            SdlBase.SdlCache.Interfaces.KeyCardHostName = pHost;
+            SdlBase.SdlCache.Interfaces.KeyCardPortNumber = pPort;
+            SdlBase.SdlCache.ActiveUser = new SdlBase.SemperWCF.SdlUser { Firstname = "Front", Lastname = "Desk" };
+            SolberexSaltoCardInterface.CheckInGuest(pReservationID, new SdlBase.SemperWCF.SdlVenueInfo());
+            Console.WriteLine("Key card created: " + SdlBase.SdlDB.DBServer.LoadReservation1(pReservationID)?.KeyCardCreated);
             return 0;
         }
 

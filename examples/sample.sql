@@ -11,8 +11,8 @@ INSERT INTO SdlProductTypes VALUES (1, 1);
 INSERT INTO SdlProducts (ProductID, Name, SellingOptions) VALUES (1, 'Room 101', 0);
 INSERT INTO SdlProducts (ProductID, Name, SellingOptions) VALUES (2, 'Burger', 0);
 INSERT INTO SdlRateNames VALUES (1, 'Bed and breakfast');
-INSERT INTO SdReservations (ReservationID, ProductID, ContactID, RateNameID, DateArrival, DateDepart, Adults, Child1, Child2, Child3)
-    VALUES (1, 1, 1, 1, datetime('now', 'start of day', '-1 day', '+14 hours'), datetime('now', 'start of day', '+2 days', '+10 hours'), 2, 1, 0, 0);
+INSERT INTO SdReservations (ReservationID, ProductID, ContactID, RateNameID, DateArrival, DateDepart, Adults, Child1, Child2, Child3, ETA, ETD)
+    VALUES (1, 1, 1, 1, datetime('now', 'start of day', '-1 day', '+14 hours'), datetime('now', 'start of day', '+2 days', '+10 hours'), 2, 1, 0, 0, '14:00', '10:00');
 
 INSERT INTO SdPosTabs VALUES (1, 'Table 4', NULL, NULL, NULL);
 INSERT INTO SdTransactions (TransactionID, PosTabID, ProductID, CategoryID, Comments, POSComment, Quantity, UnitPrice, Amount, DateCreated)
