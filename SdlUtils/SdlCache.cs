@@ -20,8 +20,8 @@ namespace SdlUtils
         /// <summary>The product, or null when there is none with that ID.</summary>
         public static SdlProduct GetProduct(int pProductID)
         {
-            return DatabaseHandler.Read("SELECT ProductID, Name FROM SdlProducts WHERE ProductID=@ProductID",
-                r => new SdlProduct { ProductID = DatabaseHandler.SQLGetId(r.GetValue(0)), Name = DatabaseHandler.SQLGetString(r.GetValue(1)) },
+            return DatabaseHandler.Read("SELECT ProductID FROM SdlProducts WHERE ProductID=@ProductID",
+                r => new SdlProduct { ProductID = DatabaseHandler.SQLGetId(r.GetValue(0)) },
                 "@ProductID", pProductID).FirstOrDefault();
         }
 
@@ -45,7 +45,6 @@ namespace SdlUtils
     public class SdlProduct
     {
         public int ProductID { get; set; }
-        public string Name { get; set; }
     }
 
     public static class SdhProducts

@@ -118,14 +118,13 @@ namespace SdlUtils
 
     public class StockTakeSchedule
     {
-        public int ScheduleID { get; set; }
         /// <summary>When the stock take's counts were written to the goods on hand; DateTime.MinValue when never.</summary>
         public DateTime DateStockUpdated { get; set; }
 
         public static List<StockTakeSchedule> LoadAll(int pScheduleID)
         {
-            return DatabaseHandler.Read("SELECT ScheduleID, DateStockUpdated FROM SdStockTakeSchedules WHERE ScheduleID=@ScheduleID",
-                r => new StockTakeSchedule { ScheduleID = StockMovement.id(r, 0), DateStockUpdated = StockMovement.date(r, 1) },
+            return DatabaseHandler.Read("SELECT DateStockUpdated FROM SdStockTakeSchedules WHERE ScheduleID=@ScheduleID",
+                r => new StockTakeSchedule { DateStockUpdated = StockMovement.date(r, 0) },
                 "@ScheduleID", pScheduleID);
         }
     }
@@ -144,13 +143,12 @@ namespace SdlUtils
     public class GoodsOnHand
     {
         public int ProductID { get; set; }
-        public int StorageAreaID { get; set; }
         public decimal Quantity { get; set; }
 
         public static List<GoodsOnHand> getGoodsOnHandForProduct(int pProductID, int pStorageAreaID)
         {
-            return DatabaseHandler.Read("SELECT ProductID, StorageAreaID, Quantity FROM SdGoodsOnHand WHERE ProductID=@ProductID AND StorageAreaID=@StorageAreaID",
-                r => new GoodsOnHand { ProductID = StockMovement.id(r, 0), StorageAreaID = StockMovement.id(r, 1), Quantity = StockMovement.number(r, 2) },
+            return DatabaseHandler.Read("SELECT ProductID, Quantity FROM SdGoodsOnHand WHERE ProductID=@ProductID AND StorageAreaID=@StorageAreaID",
+                r => new GoodsOnHand { ProductID = StockMovement.id(r, 0), Quantity = StockMovement.number(r, 1) },
                 "@ProductID", pProductID, "@StorageAreaID", pStorageAreaID);
         }
 
