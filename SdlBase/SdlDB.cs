@@ -12,7 +12,7 @@ namespace SdlBase
 {
     /// <summary>
     /// The program's database calls, on the same database access as SdlUtils. The SQLGet helpers
-    /// give "", 0, -1 or DateTime.MinValue for NULL.
+    /// give "", 0, -2 or DateTime.MinValue for NULL.
     /// </summary>
     public static class SdlDB
     {
@@ -79,7 +79,7 @@ namespace SdlBase
             return pDataSet.Tables[0];
         }
 
-        public static int SQLGetId(object pValue) { return DatabaseHandler.SQLGetId(pValue); }
+        public static int SQLGetId(object pValue) { return pValue == null || pValue is DBNull ? -2 : DatabaseHandler.SQLGetId(pValue); }
         public static decimal SQLGetDecimal(object pValue) { return DatabaseHandler.SQLGetDecimal(pValue); }
         public static string SQLGetString(object pValue) { return DatabaseHandler.SQLGetString(pValue); }
         public static DateTime SQLGetDateTime(object pValue) { return DatabaseHandler.SQLGetDateTime(pValue); }

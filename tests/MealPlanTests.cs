@@ -23,7 +23,8 @@ namespace Tests
             "(4, 1, 21, 1, 100, '2024-03-06 23:00:00', 0, 0, 0, 0, NULL), " +
             "(5, 1, 21, 1, 999, '2024-03-05 00:00:00', 1, 0, 0, 0, 6), " +
             "(7, 1, 20, 1, 999, '2024-03-07 00:00:00', 1, 0, 0, 0, NULL), " +
-            "(8, 1, 22, 1, 999, '2024-03-05 00:00:00', 1, 0, 0, 0, NULL)",
+            "(8, 1, 22, 1, 999, '2024-03-05 00:00:00', 1, 0, 0, 0, NULL), " +
+            "(9, 1, 21, 1, 99, '2024-03-06 00:00:00', NULL, NULL, NULL, NULL, NULL)",
         };
 
         private static IXLWorksheet MealPlan(DateTime pStart, DateTime pEnd)
@@ -59,10 +60,12 @@ namespace Tests
             Assert.Equal("Totals|3|300|0|80|0|0", Cells(sheet, 8, 12, 18));
             Assert.Equal("Dinner", sheet.Cell(9, 1).GetString());
             Assert.Equal("Set dinner|3|0|450|0|0|0", Cells(sheet, 10, 12, 18));
-            Assert.Equal("Set dinner|1|0|0|0|0|100", Cells(sheet, 11, 12, 18));
-            Assert.Equal("Totals|4|0|450|0|0|100", Cells(sheet, 12, 12, 18));
-            Assert.Equal("Grand Total|7|300|450|80|0|100", Cells(sheet, 13, 12, 18));
-            Assert.True(sheet.Cell(14, 12).IsEmpty());
+            // A posting with NULL age counts goes under Per Unit Amount.
+            Assert.Equal("Set dinner|1|0|0|0|0|99", Cells(sheet, 11, 12, 18));
+            Assert.Equal("Set dinner|1|0|0|0|0|100", Cells(sheet, 12, 12, 18));
+            Assert.Equal("Totals|5|0|450|0|0|199", Cells(sheet, 13, 12, 18));
+            Assert.Equal("Grand Total|8|300|450|80|0|199", Cells(sheet, 14, 12, 18));
+            Assert.True(sheet.Cell(15, 12).IsEmpty());
         }
 
         [Fact]
