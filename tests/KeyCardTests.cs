@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using BelsaTro;
 using Microsoft.Win32;
 using SdlBase;
@@ -76,6 +79,49 @@ namespace Tests
             {
                 listener.Stop();
                 Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\Semper\\LO9001");
+            }
+        }
+
+        [Fact]
+        public void BusyEncoderEndsCheckInWithAMessageAndNoCard()
+        {
+            TestDatabase.Create(Booking);
+            TcpListener listener = StartEncoder();
+            try
+            {
+                // An encoder that answers every frame with its busy code.
+                Task<int> encoder = Task.Run(() =>
+                {
+                    int frames = 0;
+                    byte[] buffer = new byte[1024];
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (NetworkStream stream = client.GetStream())
+                        while (stream.Read(buffer, 0, buffer.Length) > 0)
+                        {
+                            frames++;
+                            stream.Write(Encoding.ASCII.GetBytes("OV"), 0, 2);
+                        }
+                    return frames;
+                });
+                Thread checkIn = new Thread(() => SolberexSaltoCardInterface.CheckInGuest(3, new SdlVenueInfo())) { IsBackground = true };
+                checkIn.Start();
+                Form message = null;
+                for (int i = 0; i < 100 && message == null; i++)
+                {
+                    Thread.Sleep(100);
+                    message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Semper" && f.IsHandleCreated);
+                }
+                Assert.NotNull(message);
+                message.Invoke((Action)message.Close);
+
+                Assert.True(checkIn.Join(10000));
+                Assert.True(encoder.Wait(10000));
+                Assert.Equal(3, encoder.Result);
+                Assert.False(SdlDB.DBServer.LoadReservation1(3).KeyCardCreated);
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 

@@ -47,10 +47,11 @@ namespace Tests
             Assert.Equal(new[] { "GRVs", "", "", "", "30", "", "", "", "" }, Row(sheet, "GRVs"));
             Assert.Equal(new[] { "", "03/02/2024 09:00:00", "Beverage Supplies", "", "30", "6.5", "", "", "" }, Row(sheet, "GRVs", 1));
             Assert.Equal("12", Row(sheet, "Sales")[3]);
-            Assert.Equal("10", Row(sheet, "Transfered From")[3]);
-            Assert.Equal("Main Store", Row(sheet, "Transfered From", 1)[7]);
-            Assert.Equal("Kitchen", Row(sheet, "Transfered To", 1)[7]);
-            Assert.Equal("3", Row(sheet, "Transfered To")[4]);
+            // Transfers in from another area are Stock In, those out to another area Stock Out.
+            Assert.Equal(new[] { "Transfered From", "", "", "", "10", "", "", "", "" }, Row(sheet, "Transfered From"));
+            Assert.Equal(new[] { "", "10", "6.5", "", "Main Store" }, Row(sheet, "Transfered From", 1).Skip(3).Take(5));
+            Assert.Equal(new[] { "Transfered To", "", "", "3", "", "", "", "", "" }, Row(sheet, "Transfered To"));
+            Assert.Equal(new[] { "3", "", "6.5", "", "Kitchen" }, Row(sheet, "Transfered To", 1).Skip(3).Take(5));
             Assert.Equal(new[] { "-5", "0" }, Row(sheet, "Stock Takes").Skip(3).Take(2));
             Assert.Equal("1", Row(sheet, "Issued Stock")[3]);
             Assert.Equal("2", Row(sheet, "Stock Loss")[3]);

@@ -72,6 +72,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ClosedTabWithRemoteAccountNamesTheAllocationsOwnAccount()
+        {
+            TestDatabase.Create(Tab.Concat(new[] {
+                "INSERT INTO SdPosTabs (PosTabID, Name, ExternalAccountID) VALUES (1, 'Table 4', 9)",
+                "INSERT INTO SdAccounts VALUES (2, 'Sun Travel')",
+                "INSERT INTO SdTransactions (TransactionID, PosTabID, ReservationID, AccountID, Comments, Quantity, UnitPrice, Amount, DateCreated) VALUES (14, 1, 1, 2, 'Tour', 1, 55, 55, '2024-03-05 13:10:00')" }).ToArray());
+
+            var allocations = Transactions.GetTransactions(1, true).Where(l => l.TransactionID == -1);
+
+            Assert.Equal(new[] { "Allocated To : Grace Hope -100", "Allocated To : Sun Travel -55", "Allocated To Remote Account -320", "Allocated To Remote Account -70" },
+                allocations.Select(l => l.Description + " " + l.Total.ToString("0.##")));
+        }
+
+        [Fact]
         public void UnknownTabIsEmpty()
         {
             TestDatabase.Create(Tab);

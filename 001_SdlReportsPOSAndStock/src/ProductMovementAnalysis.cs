@@ -358,8 +358,9 @@ namespace SdlReports.POS_And_Stock
             mExcelView.setCellValue(mRow, mCol++, "Transfered From");
             mCol++;
             mCol++;
-            mExcelView.setCellValue(mRow, mCol++, totalFromQty);
             mCol++;
+            // Transfers in from another area are stock in, as getMovementTotal counts them.
+            mExcelView.setCellValue(mRow, mCol++, totalFromQty);
             mExcelView.setCellValue(mRow, mCol++, string.Empty);
             mRow++;
 
@@ -370,8 +371,8 @@ namespace SdlReports.POS_And_Stock
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
                 mExcelView.setCellValue(mRow, mCol++, transferedFrom.TransferDate);
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
-                mExcelView.setCellValue(mRow, mCol++, transferedFrom.Quantitiy);
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
+                mExcelView.setCellValue(mRow, mCol++, transferedFrom.Quantitiy);
                 mExcelView.setCellValue(mRow, mCol++, transferedFrom.CostPrice);
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
                 // Each from-transfer row names its source area in the Storage Area column.
@@ -392,14 +393,11 @@ namespace SdlReports.POS_And_Stock
             mExcelView.setRowFontBold(mRow);
 
             mExcelView.setCellValue(mRow, mCol++, "Transfered To");
-            // Three skips here, not two as in the Transfered From block, put this total in Stock
-            // In rather than Stock Out.
             mCol++;
             mCol++;
-            mCol++;
-            // Totals for transfers to another area go under Stock In, although getMovementTotal
-            // counts them as stock out.
+            // Transfers out to another area are stock out, as getMovementTotal counts them.
             mExcelView.setCellValue(mRow, mCol++, totalToQty);
+            mCol++;
             mExcelView.setCellValue(mRow, mCol++, string.Empty);
             mRow++;
 
@@ -410,8 +408,8 @@ namespace SdlReports.POS_And_Stock
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
                 mExcelView.setCellValue(mRow, mCol++, transferedTo.TransferDate);
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
-                mExcelView.setCellValue(mRow, mCol++, string.Empty);
                 mExcelView.setCellValue(mRow, mCol++, transferedTo.Quantitiy);
+                mExcelView.setCellValue(mRow, mCol++, string.Empty);
                 mExcelView.setCellValue(mRow, mCol++, transferedTo.CostPrice);
                 mExcelView.setCellValue(mRow, mCol++, string.Empty);
                 mExcelView.setCellValue(mRow, mCol++, getStorageAreaName(transferedTo.ToStorageAreaID));

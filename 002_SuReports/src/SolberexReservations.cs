@@ -273,12 +273,12 @@ namespace SuReports
                         {
                             mExcelView.setRowFontBold(mRow);
                             mExcelView.setCellValue(mRow, 12, "Totals");
-                            mExcelView.setCellValue(mRow, 13, mTotalQuantity.ToString("0.00"));
+                            mExcelView.setCellValue(mRow, 13, mTotalQuantity);
                             mExcelView.setCellValue(mRow, 14, mTotalAmount1);
                             mExcelView.setCellValue(mRow, 15, mTotalAmount2);
                             mExcelView.setCellValue(mRow, 16, mTotalAmount3);
                             mExcelView.setCellValue(mRow, 17, mTotalAmount4);
-                            mExcelView.setCellValue(mRow, 18, mTotalAmount0.ToString("0.00"));
+                            mExcelView.setCellValue(mRow, 18, mTotalAmount0);
                             mExcelView.setRowFontBold(mRow);
                             // Group totals are added to the grand totals before being cleared
                             // below. Reversing these steps would drop the group from the Grand

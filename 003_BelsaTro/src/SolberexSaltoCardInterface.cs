@@ -23,7 +23,7 @@ namespace BelsaTro
             {
                 return;
             }
-            // "X" is kept if sending throws, so the switch falls to the unknown-error message.
+            // "X" is kept if sending throws, so the switch shows the exception's message.
             string values = "X";
             string text = "";
             string data = "";
@@ -137,7 +137,10 @@ namespace BelsaTro
                     text = "General Error - Request and response was successful, but something else went wrong.";
                     break;
                 default:
-                    text = "An unknown error occurred. Please try again.";
+                    if (text == "")
+                    {
+                        text = "An unknown error occurred. Please try again.";
+                    }
                     break;
             }
             // The booking is marked only on "0", so any failed encoding leaves it open for another
@@ -155,16 +158,26 @@ namespace BelsaTro
 
         private static string loadSaltoCardID()
         {
-            // Opening the key with write access and creating it if missing needs rights to write
-            // under HKLM; a missing value falls back to "1".
-            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Semper\\LO" + SdlCache.ActiveVenueID, writable: true);
+            // The key is only read; creating it when missing needs rights to write under HKLM, so
+            // without them it stays missing. A missing key or value falls back to "1".
+            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Semper\\LO" + SdlCache.ActiveVenueID, writable: false);
             if (registryKey == null)
             {
-                registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Semper\\LO" + SdlCache.ActiveVenueID);
+                try
+                {
+                    registryKey = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Semper\\LO" + SdlCache.ActiveVenueID);
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
+                catch (System.Security.SecurityException)
+                {
+                }
             }
             if (registryKey != null)
             {
                 object value = registryKey.GetValue("SaltoCardID");
+                registryKey.Close();
                 if (value != null)
                 {
                     return value.ToString();
@@ -199,9 +212,10 @@ namespace BelsaTro
             {
                 socket.Connect(SdlCache.Interfaces.KeyCardHostName, SdlCache.Interfaces.KeyCardPortNumber);
                 bool flag = false;
-                // This loop has no retry limit; it repeats the INFO request until the reply is
-                // exactly "6", so an encoder that answers with anything else keeps it going until
-                // the socket throws.
+                int attempts = 0;
+                // The INFO request is repeated until the reply is exactly "6", at most three times;
+                // otherwise no card is encoded and the last reply, such as a busy code, is what the
+                // switch in CheckInGuest shows.
                 do
                 {
                     if (socket.Send(convertDataToBytes(getTMPText())) > 0)
@@ -220,10 +234,10 @@ namespace BelsaTro
                         }
                     }
                 }
-                while (!flag);
+                while (!flag && ++attempts < 3);
                 // The reservation message is sent only after the INFO exchange returns "6", and
                 // its reply overwrites that "6" in result.
-                if (socket.Send(convertDataToBytes(Data)) > 0)
+                if (flag && socket.Send(convertDataToBytes(Data)) > 0)
                 {
                     byte[] array2 = new byte[1024];
                     int received2 = socket.Receive(array2);
@@ -242,9 +256,12 @@ namespace BelsaTro
             }
             finally
             {
-                // Shutdown runs even when Connect failed, so an exception here escapes to the
-                // caller, which reports its message text instead.
-                socket.Shutdown(SocketShutdown.Both);
+                // Shutdown is only for a connected socket; after a failed Connect it would throw
+                // and skip Close.
+                if (socket.Connected)
+                {
+                    socket.Shutdown(SocketShutdown.Both);
+                }
                 socket.Close();
             }
             return result;
