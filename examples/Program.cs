@@ -33,7 +33,7 @@ namespace Examples
             }
         }
 
-        // 004: the point-of-sale users and the lines of one table tab.
+        // StandalonePOS: the point-of-sale users and the lines of one table tab.
         private static int Pos(int pPosTabID, bool pClosedTable)
         {
             Console.WriteLine("Users:");
@@ -47,7 +47,7 @@ namespace Examples
             return 0;
         }
 
-        // 003: a guest key card for the booking; the calling application names the encoder and
+        // BelsaTro: a guest key card for the booking; the calling application names the encoder and
         // the operator. Messages are shown as dialogs.
         private static int KeyCard(int pReservationID, string pHost, int pPort)
         {
@@ -59,7 +59,7 @@ namespace Examples
             return 0;
         }
 
-        // 002: the meal-plan report form; the calling application names the venue's age groups.
+        // SuReports: the meal-plan report form; the calling application names the venue's age groups.
         private static int Meals()
         {
             SdlBase.SdlCache.ActiveVenueChild1Text = "Children 6-12";
@@ -69,7 +69,7 @@ namespace Examples
             return 0;
         }
 
-        // 001: the product movement workbook, saved to a file and printed as a report.
+        // SdlReports: the product movement workbook, saved to a file and printed as a report.
         private static int Stock(int pStockCloseID, int pStockScheduleID, int pProductID, int pStorageAreaID, string pPath)
         {
             ProductMovementAnalysis analysis = new ProductMovementAnalysis();
