@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using System.Net.Sockets;
 using Microsoft.Win32;
@@ -13,10 +12,6 @@ namespace BelsaTro
 {
     public class SolberexSaltoCardInterface
     {
-        public SolberexSaltoCardInterface()
-        {
-        }
-
         public static void CheckInGuest(int reservationID, SdlVenueInfo pVenue)
         {
             if (reservationID <= 0)
@@ -24,7 +19,7 @@ namespace BelsaTro
                 return;
             }
             // "X" is kept if sending throws, so the switch shows the exception's message.
-            string values = "X";
+            string replyCode = "X";
             string text = "";
             string data = "";
             SdhReservation sdhReservation = SdlDB.DBServer.LoadReservation1(reservationID);
@@ -75,14 +70,14 @@ namespace BelsaTro
             for (int i = 0; i < list.Count; i++)
             {
                 data += list[i];
-                if (i + 1 != list.Count())
+                if (i + 1 != list.Count)
                 {
                     data += "|";
                 }
             }
             try
             {
-                values = sendDataToSocket(data, pVenue);
+                replyCode = sendDataToSocket(data, pVenue);
             }
             catch (Exception ex)
             {
@@ -92,7 +87,7 @@ namespace BelsaTro
                     text = text + "\n\n" + ex.InnerException.Message;
                 }
             }
-            switch (values)
+            switch (replyCode)
             {
                 case "0":
                     text = "Completed Successfully.";
@@ -145,7 +140,7 @@ namespace BelsaTro
             }
             // The booking is marked only on "0", so any failed encoding leaves it open for another
             // try.
-            if (values == "0")
+            if (replyCode == "0")
             {
                 string sql = "UPDATE SdReservations SET KeyCardCreated=" + SdlDB.SQLBoolean(true) + " WHERE ReservationID = " + sdhReservation.ReservationID;
                 SdlDB.DBServer.SetDataSet1(sql);
@@ -186,7 +181,7 @@ namespace BelsaTro
             return "1";
         }
 
-        private static string getTMPText()
+        private static string getInfoRequestText()
         {
             string text = "";
             List<string> list = new List<string>();
@@ -196,7 +191,7 @@ namespace BelsaTro
             for (int i = 0; i < list.Count; i++)
             {
                 text += list[i];
-                if (i + 1 != list.Count())
+                if (i + 1 != list.Count)
                 {
                     text += "|";
                 }
@@ -204,46 +199,46 @@ namespace BelsaTro
             return text;
         }
 
-        private static string sendDataToSocket(string Data, SdlVenueInfo ActiveVenue)
+        private static string sendDataToSocket(string pData, SdlVenueInfo pVenue)
         {
             string result = "";
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
             {
                 socket.Connect(SdlCache.Interfaces.KeyCardHostName, SdlCache.Interfaces.KeyCardPortNumber);
-                bool flag = false;
+                bool infoAccepted = false;
                 int attempts = 0;
                 // The INFO request is repeated until the reply is exactly "6", at most three times;
                 // otherwise no card is encoded and the last reply, such as a busy code, is what the
                 // switch in CheckInGuest shows.
                 do
                 {
-                    if (socket.Send(convertDataToBytes(getTMPText())) > 0)
+                    if (socket.Send(convertDataToBytes(getInfoRequestText())) > 0)
                     {
-                        byte[] array = new byte[1024];
+                        byte[] infoReply = new byte[1024];
                         // One Receive call is taken as the whole reply; replies longer than 1024
                         // bytes are cut off.
-                        int received = socket.Receive(array);
-                        if (received > 0)
+                        int infoReceived = socket.Receive(infoReply);
+                        if (infoReceived > 0)
                         {
-                            result = Encoding.ASCII.GetString(array, 0, received);
+                            result = Encoding.ASCII.GetString(infoReply, 0, infoReceived);
                             if (result == "6")
                             {
-                                flag = true;
+                                infoAccepted = true;
                             }
                         }
                     }
                 }
-                while (!flag && ++attempts < 3);
+                while (!infoAccepted && ++attempts < 3);
                 // The reservation message is sent only after the INFO exchange returns "6", and
                 // its reply overwrites that "6" in result.
-                if (flag && socket.Send(convertDataToBytes(Data)) > 0)
+                if (infoAccepted && socket.Send(convertDataToBytes(pData)) > 0)
                 {
-                    byte[] array2 = new byte[1024];
-                    int received2 = socket.Receive(array2);
-                    if (received2 > 0)
+                    byte[] dataReply = new byte[1024];
+                    int dataReceived = socket.Receive(dataReply);
+                    if (dataReceived > 0)
                     {
-                        result = Encoding.ASCII.GetString(array2, 0, received2);
+                        result = Encoding.ASCII.GetString(dataReply, 0, dataReceived);
                     }
                 }
             }
@@ -267,22 +262,22 @@ namespace BelsaTro
             return result;
         }
 
-        private static byte createByte(int pUpperBits, int pLowerBits, string pLowerBits2 = "")
+        private static byte createByte(int pUpperBits, int pLowerBits, string pLowerBitsText = "")
         {
-            byte b = 0;
+            byte lowerBits = 0;
             if (pLowerBits > 0)
             {
-                b = (byte)pLowerBits;
+                lowerBits = (byte)pLowerBits;
             }
             else
             {
-                byte[] bytes = GetBytes(pLowerBits2);
-                b = ((bytes != null && bytes.Length != 0) ? bytes[0] : ((byte)0));
+                byte[] bytes = GetBytes(pLowerBitsText);
+                lowerBits = ((bytes != null && bytes.Length != 0) ? bytes[0] : ((byte)0));
             }
             // The low nibble holds pLowerBits when it is positive, else the first byte of
-            // pLowerBits2's UTF-16 form; the high nibble holds pUpperBits. createByte(0, 3) gives
+            // pLowerBitsText's UTF-16 form; the high nibble holds pUpperBits. createByte(0, 3) gives
             // 0x03 and createByte(0, 2) gives 0x02.
-            return (byte)((uint)b | (uint)(byte)(pUpperBits << 4));
+            return (byte)(lowerBits | (pUpperBits << 4));
         }
 
         private static byte[] convertDataToBytes(string pData)
@@ -291,13 +286,12 @@ namespace BelsaTro
             {
                 return new byte[0];
             }
-            List<byte> list;
-            List<byte> list2 = new List<byte>();
-            list = new List<byte>();
-            bool flag = false;
+            List<byte> bytes = new List<byte>();
+            List<byte> endBytes = new List<byte>();
+            bool hasStartByte = false;
             if (pData.Contains("STX"))
             {
-                flag = true;
+                hasStartByte = true;
                 // Only the "STX|" form is removed; a bare "STX" with no following bar would remain
                 // in the text and still cause a start byte to be added.
                 pData = pData.Replace("STX|", string.Empty);
@@ -307,42 +301,42 @@ namespace BelsaTro
                 // Everything from the first "|ETX" on is cut, so any text after that marker is
                 // never sent.
                 pData = pData.Substring(0, pData.IndexOf("|ETX"));
-                list2.Add(createByte(0, 3));
+                endBytes.Add(createByte(0, 3));
             }
-            list.AddRange(Encoding.ASCII.GetBytes(pData));
-            list.AddRange(list2);
+            bytes.AddRange(Encoding.ASCII.GetBytes(pData));
+            bytes.AddRange(endBytes);
             // The check byte is the XOR of the message bytes plus the trailing end byte. For bytes
             // 0x41 and 0x03 it is 0x42.
-            list.Add(GetBCC(list.ToArray()));
-            if (flag)
+            bytes.Add(GetBCC(bytes.ToArray()));
+            if (hasStartByte)
             {
                 // The start byte goes in front only after the check byte is computed, so it is
                 // left out of the XOR while the end byte is included.
-                list.Insert(0, createByte(0, 2));
+                bytes.Insert(0, createByte(0, 2));
             }
-            return list.ToArray();
+            return bytes.ToArray();
         }
 
         private static byte GetBCC(byte[] inputStream)
         {
-            byte b = 0;
+            byte bcc = 0;
             if (inputStream != null && inputStream.Length != 0)
             {
                 for (int i = 0; i < inputStream.Length; i++)
                 {
-                    b = (byte)(b ^ inputStream[i]);
+                    bcc = (byte)(bcc ^ inputStream[i]);
                 }
             }
-            return b;
+            return bcc;
         }
 
         private static byte[] GetBytes(string str)
         {
             // Two bytes per character as copied from the UTF-16 char array, low byte first on
             // little-endian machines.
-            byte[] array = new byte[str.Length * 2];
-            Buffer.BlockCopy(str.ToCharArray(), 0, array, 0, array.Length);
-            return array;
+            byte[] bytes = new byte[str.Length * 2];
+            Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
+            return bytes;
         }
     }
 }
