@@ -19,18 +19,18 @@ namespace SuReports
         /// </summary>
         private void MealPlanCustomLayout()
         {
-            System.DateTime mADate = System.DateTime.Today;
+            System.DateTime mDateEffective = System.DateTime.Today;
             int mProductId = -1;
             int mMealCategoryId = -1;
-            int mRoomNumber = -1;
             int mFolio = -1;
+            int mContactId = -1;
             string mRoom = "";
             decimal mAmount;
             decimal mBaseAmount;
+            decimal mAdultsAmount = 0;
             decimal mChild1Amount = 0;
             decimal mChild2Amount = 0;
             decimal mChild3Amount = 0;
-            decimal mChild4Amount = 0;
             decimal mTotalBaseAmount = 0;
             decimal mTotalAmount1 = 0;
             decimal mTotalAmount2 = 0;
@@ -47,16 +47,16 @@ namespace SuReports
             string mRateName = "";
             System.DateTime mArrivalDate;
             System.DateTime mDepartDate;
+            int iAdults = 0;
             int iChild1 = 0;
             int iChild2 = 0;
             int iChild3 = 0;
-            int iChild4 = 0;
             int mMealCategoryIdSwap = -1;
             bool bFirstTime = true;
+            decimal mTotalAdultsAmount = 0;
             decimal mTotalChild1Amount = 0;
             decimal mTotalChild2Amount = 0;
             decimal mTotalChild3Amount = 0;
-            decimal mTotalChild4Amount = 0;
 
             // Sets the page orientation before any layout is written.
             mExcelView.setPageOrientation(false);
@@ -172,7 +172,7 @@ namespace SuReports
                 foreach (System.Data.DataRow xRow in dataTable.Rows)
                 {
 
-                    // Values are read by position. Reads from index 16 onward (iChild1 to iChild4)
+                    // Values are read by position. Reads from index 16 onward (iAdults to iChild3)
                     // take the transaction's Adults, Child1, Child2 and Child3 columns, which are
                     // distinct from the reservation's occupancy read earlier.
                     i = 0;
@@ -181,12 +181,12 @@ namespace SuReports
                     mBaseAmount = SdlBase.SdlDB.SQLGetDecimal(xRow[i++]);
                     mQuantity = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     // The fifth selected column (the room product name) lands in mRoom and fills
-                    // the first spreadsheet column. The sixth lands in mRoomNumber and fills the
+                    // the first spreadsheet column. The sixth lands in mFolio and fills the
                     // second.
                     mRoom = SdlBase.SdlDB.SQLGetString(xRow[i++]);
-                    mRoomNumber = SdlBase.SdlDB.SQLGetId(xRow[i++]);
-                    mADate = SdlBase.SdlDB.SQLGetDateTime(xRow[i++]);
                     mFolio = SdlBase.SdlDB.SQLGetId(xRow[i++]);
+                    mDateEffective = SdlBase.SdlDB.SQLGetDateTime(xRow[i++]);
+                    mContactId = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     mAdults = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     mChild1 = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     mChild2 = SdlBase.SdlDB.SQLGetId(xRow[i++]);
@@ -196,23 +196,27 @@ namespace SuReports
                     SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     mArrivalDate = SdlBase.SdlDB.SQLGetDateTime(xRow[i++]);
                     mDepartDate = SdlBase.SdlDB.SQLGetDateTime(xRow[i++]);
+                    iAdults = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     iChild1 = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     iChild2 = SdlBase.SdlDB.SQLGetId(xRow[i++]);
                     iChild3 = SdlBase.SdlDB.SQLGetId(xRow[i++]);
-                    iChild4 = SdlBase.SdlDB.SQLGetId(xRow[i++]);
 
                     // Per-row amounts are reset so a value from the previous row never carries
                     // into this one.
+                    mAdultsAmount = 0;
                     mChild1Amount = 0;
                     mChild2Amount = 0;
                     mChild3Amount = 0;
-                    mChild4Amount = 0;
                     mAmount = 0;
                     // The whole summed amount goes to exactly one age-group column. The first
-                    // positive count in the order iChild1, iChild2, iChild3, iChild4 wins. For
+                    // positive count in the order iAdults, iChild1, iChild2, iChild3 wins. For
                     // example, counts of (0, 2, 1, 0) put the full amount under the second column,
                     // not a split.
-                    if (iChild1 > 0)
+                    if (iAdults > 0)
+                    {
+                        mAdultsAmount = mBaseAmount;
+                    }
+                    else if (iChild1 > 0)
                     {
                         mChild1Amount = mBaseAmount;
                     }
@@ -224,11 +228,7 @@ namespace SuReports
                     {
                         mChild3Amount = mBaseAmount;
                     }
-                    else if (iChild4 > 0)
-                    {
-                        mChild4Amount = mBaseAmount;
-                    }
-                    else if (iChild1 == -2 || iChild1 == 0 && iChild2 == 0 && iChild3 == 0 && iChild4 == 0)
+                    else if (iAdults == -2 || iAdults == 0 && iChild1 == 0 && iChild2 == 0 && iChild3 == 0)
                     {
                         mAmount = mBaseAmount;
                     }
@@ -284,10 +284,10 @@ namespace SuReports
                             // below. Reversing these steps would drop the group from the Grand
                             // Total.
                             mTotalBaseAmount += mTotalAmount0;
-                            mTotalChild1Amount += mTotalAmount1;
-                            mTotalChild2Amount += mTotalAmount2;
-                            mTotalChild3Amount += mTotalAmount3;
-                            mTotalChild4Amount += mTotalAmount4;
+                            mTotalAdultsAmount += mTotalAmount1;
+                            mTotalChild1Amount += mTotalAmount2;
+                            mTotalChild2Amount += mTotalAmount3;
+                            mTotalChild3Amount += mTotalAmount4;
                             mGrandTotalQuantity += mTotalQuantity;
 
                             mRow++;
@@ -328,23 +328,23 @@ namespace SuReports
 
                     // This test mirrors the one above, so each group subtotal matches the sum of
                     // its detail rows column by column.
-                    if (iChild1 > 0)
+                    if (iAdults > 0)
                     {
                         mTotalAmount1 += mBaseAmount;
                     }
-                    else if (iChild2 > 0)
+                    else if (iChild1 > 0)
                     {
                         mTotalAmount2 += mBaseAmount;
                     }
-                    else if (iChild3 > 0)
+                    else if (iChild2 > 0)
                     {
                         mTotalAmount3 += mBaseAmount;
                     }
-                    else if (iChild4 > 0)
+                    else if (iChild3 > 0)
                     {
                         mTotalAmount4 += mBaseAmount;
                     }
-                    else if (iChild1 == -2 || iChild1 == 0 && iChild2 == 0 && iChild3 == 0 && iChild4 == 0)
+                    else if (iAdults == -2 || iAdults == 0 && iChild1 == 0 && iChild2 == 0 && iChild3 == 0)
                     {
                         mTotalAmount0 += mBaseAmount;
                     }
@@ -358,9 +358,9 @@ namespace SuReports
                     // padding.
                     mExcelView.setCellValue(mRow, mCol++, mRoom.Trim());
                     // A value of -1 is shown as an empty cell.
-                    mExcelView.setCellValue(mRow, mCol++, mRoomNumber == -1 ? "" : mRoomNumber.ToString());
-                    mExcelView.setCellValue(mRow, mCol++, SdlBase.SdlCache.GetContact(mFolio).Firstname);
-                    mExcelView.setCellValue(mRow, mCol++, SdlBase.SdlCache.GetContact(mFolio).Lastname);
+                    mExcelView.setCellValue(mRow, mCol++, mFolio == -1 ? "" : mFolio.ToString());
+                    mExcelView.setCellValue(mRow, mCol++, SdlBase.SdlCache.GetContact(mContactId).Firstname);
+                    mExcelView.setCellValue(mRow, mCol++, SdlBase.SdlCache.GetContact(mContactId).Lastname);
                     mExcelView.setCellValue(mRow, mCol++, mArrivalDate.ToString("dd/MM/yyyy"));
                     mExcelView.setCellValue(mRow, mCol++, mDepartDate.ToString("dd/MM/yyyy"));
                     // A value of -2 is shown as an empty cell.
@@ -371,12 +371,12 @@ namespace SuReports
                     mExcelView.setCellValue(mRow, mCol++, mRateName);
                     mExcelView.setCellValue(mRow, mCol++, SdlBase.SdlCache.GetProductDescription(mProductId));
                     mExcelView.setCellValue(mRow, mCol++, mQuantity.ToString());
+                    mExcelView.setCellValue(mRow, mCol++, mAdultsAmount);
                     mExcelView.setCellValue(mRow, mCol++, mChild1Amount);
                     mExcelView.setCellValue(mRow, mCol++, mChild2Amount);
                     mExcelView.setCellValue(mRow, mCol++, mChild3Amount);
-                    mExcelView.setCellValue(mRow, mCol++, mChild4Amount);
                     mExcelView.setCellValue(mRow, mCol++, mAmount);
-                    mExcelView.setCellValue(mRow, mCol++, mADate.ToString("dd/MM/yyyy"));
+                    mExcelView.setCellValue(mRow, mCol++, mDateEffective.ToString("dd/MM/yyyy"));
                     mRow++;
                 }
 
@@ -395,10 +395,10 @@ namespace SuReports
                 // The final group is folded into the grand totals the same way as in the
                 // category-change branch.
                 mTotalBaseAmount += mTotalAmount0;
-                mTotalChild1Amount += mTotalAmount1;
-                mTotalChild2Amount += mTotalAmount2;
-                mTotalChild3Amount += mTotalAmount3;
-                mTotalChild4Amount += mTotalAmount4;
+                mTotalAdultsAmount += mTotalAmount1;
+                mTotalChild1Amount += mTotalAmount2;
+                mTotalChild2Amount += mTotalAmount3;
+                mTotalChild3Amount += mTotalAmount4;
                 mGrandTotalQuantity += mTotalQuantity;
 
                 // The Grand Total is the sum of all group subtotals, not of the detail rows
@@ -407,10 +407,10 @@ namespace SuReports
                 mExcelView.setRowFontBold(mRow);
                 mExcelView.setCellValue(mRow, 12, "Grand Total");
                 mExcelView.setCellValue(mRow, 13, mGrandTotalQuantity);
-                mExcelView.setCellValue(mRow, 14, mTotalChild1Amount);
-                mExcelView.setCellValue(mRow, 15, mTotalChild2Amount);
-                mExcelView.setCellValue(mRow, 16, mTotalChild3Amount);
-                mExcelView.setCellValue(mRow, 17, mTotalChild4Amount);
+                mExcelView.setCellValue(mRow, 14, mTotalAdultsAmount);
+                mExcelView.setCellValue(mRow, 15, mTotalChild1Amount);
+                mExcelView.setCellValue(mRow, 16, mTotalChild2Amount);
+                mExcelView.setCellValue(mRow, 17, mTotalChild3Amount);
                 mExcelView.setCellValue(mRow, 18, mTotalBaseAmount);
                 mRow++;
             }
