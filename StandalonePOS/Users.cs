@@ -28,7 +28,7 @@ namespace StandalonePOS
                 // exactly "CRS" (case-sensitive) are excluded, and bit 2048 of AuthApps must be
                 // set.
                 _sdlUsers = _sdlUsers
-                            .Where(U => (U.IsActive == true) && (string.Compare(U.LoginPassword, "CRS", false) != 0) && (((Int32)U.AuthApps & 2048) != 0))
+                            .Where(U => (U.IsActive == true) && (string.Compare(U.LoginPassword, "CRS", false) != 0) && ((U.AuthApps & 2048) != 0))
                             .ToList();
 
                 users = _sdlUsers.Select(U => mapToClass(U)).ToList();
